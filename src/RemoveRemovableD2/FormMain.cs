@@ -95,6 +95,9 @@ namespace RemoveRemovableD2
 			components=new Container();
 			resources=new ComponentResourceManager(typeof( FormMain ));
 			NotifyIcon=new NotifyIcon(components);
+			// Mono's NotifyIcon(IContainer) does not join the container; unjoined, the icon is never
+			// disposed, and its finalizer crashes or hangs the exit.
+			components.Add( NotifyIcon );
 			ContextMenuStrip=new ContextMenuStrip(components);
 			ToolStripMenuItemEject=new ToolStripMenuItem();
 			toolStripSeparator2=new ToolStripSeparator();
