@@ -6,7 +6,7 @@ namespace RemoveRemovableD2
 {
 	public partial class FormMain
 	{
-		private unsafe void ApplicationInitial()
+		private void ApplicationInitial()
 		{
 			Language=Option.LoadLanguage();
 			if ( Language==1)

@@ -175,11 +175,12 @@ namespace RemoveRemovableD2.Tests
 		[Fact]
 		public void EjectAllFromTheTrayLeavesAnExcludedDriveAlone()
 		{
-			File.WriteAllText( Option.ExcepListFile, "USB-DATA\r\n" );
+			File.WriteAllText( Option.ExcepListFile, "CAMERA\r\n" );
 			FormMain form=Start( Drives );
 			Tray( form, "ToolStripMenuItemEjectAll" ).PerformClick();
-			Assert.Equal( "C fixed SYSTEM\nE removable USB-DATA\n", File.ReadAllText( table ));
-			Assert.Equal( "F: CAMERA を安全に取り外せます。", Status( form ));
+			Assert.Equal( "C fixed SYSTEM\nF removable CAMERA\n", File.ReadAllText( table ));
+			// The excluded drive, the last one, shows nothing.
+			Assert.Equal( "E: USB-DATA を安全に取り外せます。", Status( form ));
 		}
 
 		[Fact]
