@@ -67,7 +67,7 @@ namespace RemoveRemovableD2.Tests
 		/// </summary>
 		private static void ShowWindow( FormMain form)
 		{
-			Member<ToolStripItem>( form, "ToolStripMenuItemEjectSelected" ).PerformClick();
+			Tray( form, "ToolStripMenuItemEjectSelected" ).PerformClick();
 			Settle();
 		}
 
