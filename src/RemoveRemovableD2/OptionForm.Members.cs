@@ -37,7 +37,7 @@ namespace RemoveRemovableD2
 
 		public unsafe void LoadExccepItem( std.NativeBuffer* items)
 		{
-			CheckedListBoxExcep.Items.AddRange( Module1.ReadNativeBuffer( items ).Split( new Char[]{'\r','\n'}, StringSplitOptions.RemoveEmptyEntries ));
+			CheckedListBoxExcep.Items.AddRange( Module1.ReadNativeBufferLines( items ));
 		}
 
 
