@@ -417,6 +417,7 @@ namespace RemoveRemovableD2
 			LoadExceptionItem();
 			frmOption.LoadExccepItem( ExceptionItem );
 			frmOption.ShowDialog();
+			frmOption.Dispose();
 			LoadExceptionItem();       // 除外アイテムを再読込
         }
 
@@ -431,6 +432,7 @@ namespace RemoveRemovableD2
 			// The tray icon is hidden while the modal dialog is open and restored afterwards.
 			NotifyIcon.Visible  =false;
 			frmOption.ShowDialog();
+			frmOption.Dispose();
 			LoadExceptionItem();       // 除外アイテムを再読込
 			NotifyIcon.Visible  =true;
         }
