@@ -70,12 +70,7 @@ namespace RemoveRemovableD2
 		{
 			if ( ! (components==null))
 			{
-				IDisposable components_iface_1;
-				components_iface_1=components;
-				if ( components_iface_1!=null)
-				{
-					components_iface_1.Dispose();
-				}
+				components.Dispose();
 			}
 		}
 
