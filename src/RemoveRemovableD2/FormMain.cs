@@ -14,7 +14,7 @@ namespace RemoveRemovableD2
 			{
 				try
 				{
-					dispose_components_destructor();
+					DisposeComponents();
 				}
 				finally
 				{
@@ -76,7 +76,7 @@ namespace RemoveRemovableD2
 
         }
 
-		private void dispose_components_destructor()
+		private void DisposeComponents()
 		{
 			if ( ! (components==null))
 			{

@@ -16,7 +16,7 @@ namespace RemoveRemovableD2
 			{
 				try
 				{
-					dispose_components_destructor();
+					DisposeComponents();
 				}
 				finally
 				{
@@ -66,7 +66,7 @@ namespace RemoveRemovableD2
 
         }
 
-		private void dispose_components_destructor()
+		private void DisposeComponents()
 		{
 			if ( ! (components==null))
 			{
