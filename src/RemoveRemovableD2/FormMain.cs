@@ -250,37 +250,15 @@ namespace RemoveRemovableD2
 		[return: MarshalAs(UnmanagedType.U1)]
 		private unsafe System.Boolean ApplicationTerminate()
 		{
-			std.NativeBuffer* exceptionItems;
-			DeviceStructure* devices;
-			System.Boolean result;
-			void* releasedExceptions;
 			if ( ! (DevicePointers==null))
 			{
-				devices=DevicePointers;
-				void* releasedDevices;
-				if ( devices!=null)
-				{
-					releasedDevices=Module1.DeleteDeviceArray( devices, 3U );
-				}
-				else
-				{
-					releasedDevices=null;
-				}
+				Module1.DeleteDeviceArray( DevicePointers, 3U );
 			}
 			if ( ! (ExceptionItem==null))
 			{
-				exceptionItems=ExceptionItem;
-				if ( exceptionItems!=null)
-				{
-					releasedExceptions=Module1.DeleteNativeBuffer( exceptionItems, 3U );
-				}
-				else
-				{
-					releasedExceptions=null;
-				}
+				Module1.DeleteNativeBuffer( ExceptionItem, 3U );
 			}
-			result=true;
-			return  result;
+			return  true;
 		}
 
 
