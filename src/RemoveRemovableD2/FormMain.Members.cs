@@ -82,7 +82,7 @@ namespace RemoveRemovableD2
 			}
 			foreach (Int32 n in CheckedListBox.CheckedIndices)
 			{
-				ejectResult=Module1.EjectDevice((DeviceStructure*)((SByte*)DevicePointers + n*52), ExceptionItem );
+				ejectResult=Module1.EjectDevice(DevicePointers + n, ExceptionItem );
 				if ( ejectResult==0)
 				{
 					SHowBaloonTip( n, false );
@@ -119,7 +119,7 @@ namespace RemoveRemovableD2
 		private  unsafe String DeviceName( Int32 n)
 		{
 			DeviceStructure* device;
-			device=(DeviceStructure*)((SByte*)DevicePointers + n*52);
+			device=DevicePointers + n;
 			return  device->Letter + ": " + new String( device->Label );
 		}
 	}

@@ -283,7 +283,7 @@ namespace RemoveRemovableD2
 			// The menu item's Tag holds the device index as text, e.g. "2", which selects the
 			// record at byte 104.
 			n=Convert.ToInt32(e.ClickedItem.Tag.ToString());
-			ejectResult=Module1.EjectDevice((DeviceStructure*)((SByte*)DevicePointers + n*52), ExceptionItem );
+			ejectResult=Module1.EjectDevice(DevicePointers + n, ExceptionItem );
 			// Result 0 and 1 choose the two balloon variants. Any other result shows nothing.
 			if ( ejectResult==0)
 			{
@@ -306,7 +306,7 @@ namespace RemoveRemovableD2
 			// reported separately.
 			for (i=0;i<RemovableMediaCount;i++)
 			{
-				ejectResult=Module1.EjectDevice((DeviceStructure*)((SByte*)DevicePointers + i*52), ExceptionItem );
+				ejectResult=Module1.EjectDevice(DevicePointers + i, ExceptionItem );
 				if ( ejectResult==0)
 				{
 					SHowBaloonTip( i, false );

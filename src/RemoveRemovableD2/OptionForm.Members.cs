@@ -30,7 +30,7 @@ namespace RemoveRemovableD2
 			Int32 i;
 			for (i=0;i<count;i++)
 			{
-				CheckedListBoxDriveList.Items.Add( new String( ((DeviceStructure*)((SByte*)devices + i*52))->Label ));
+				CheckedListBoxDriveList.Items.Add( new String( (devices + i)->Label ));
 			}
 		}
 
