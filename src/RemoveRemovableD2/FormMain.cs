@@ -279,7 +279,6 @@ namespace RemoveRemovableD2
 		{
 			Int32 ejectResult;
 			Int32 n;
-			n=0;
 			// The menu item's Tag holds the device index as text, e.g. "2", which selects the
 			// record at byte 104.
 			n=Convert.ToInt32(e.ClickedItem.Tag.ToString());
@@ -300,8 +299,6 @@ namespace RemoveRemovableD2
 		{
 			Int32 i;
 			Int32 ejectResult;
-			i=0;
-			ejectResult=0;
 			// Ejects each listed device in turn and passes the exception list, so each result is
 			// reported separately.
 			for (i=0;i<RemovableMediaCount;i++)

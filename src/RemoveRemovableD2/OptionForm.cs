@@ -233,17 +233,12 @@ namespace RemoveRemovableD2
 		{
 			Int32 i;
 			Int32 checkedCount;
-			Int32 n;
-			checkedCount=0;
-			n=0;
 			checkedCount=CheckedListBoxExcep.CheckedItems.Count;
-			i=0;
 
 			// Removing an item shifts CheckedItems, so the count is re-read and i is stepped back
 			// to index 0. With 3 checked items, index 0 is removed three times until none remain.
 			for (i=0;i<checkedCount;i++)
 			{
-				n=CheckedListBoxExcep.Items.IndexOf( CheckedListBoxExcep.CheckedItems[i].ToString() );
 				CheckedListBoxExcep.Items.Remove( CheckedListBoxExcep.CheckedItems[i]);
 				checkedCount=CheckedListBoxExcep.CheckedItems.Count;
 				i-=1;
