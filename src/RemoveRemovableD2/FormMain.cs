@@ -122,8 +122,7 @@ namespace RemoveRemovableD2
 			NotifyIcon.Visible  =true;
 			NotifyIcon.Click  +=new  EventHandler (NotifyIcon_Click);
 			NotifyIcon.DoubleClick  +=new  EventHandler (NotifyIcon_DoubleClick);
-			ToolStripItem[]  menuItems =new  ToolStripItem[]{ToolStripMenuItemEject,toolStripSeparator2,ToolStripMenuItemEjectSelected,ToolStripMenuItemEjectAll,toolStripSeparator1,ToolStripMenuItemOption,toolStripSeparator3,ToolStripMenuItemExit};
-			ContextMenuStrip.Items.AddRange( menuItems);
+			ContextMenuStrip.Items.AddRange( new  ToolStripItem[]{ToolStripMenuItemEject,toolStripSeparator2,ToolStripMenuItemEjectSelected,ToolStripMenuItemEjectAll,toolStripSeparator1,ToolStripMenuItemOption,toolStripSeparator3,ToolStripMenuItemExit});
 			ContextMenuStrip.Name  ="ContextMenuStrip";
 			ContextMenuStrip.Size  =new Size( 149, 132);
 			ToolStripMenuItemEject.Name  ="ToolStripMenuItemEject";
@@ -156,8 +155,7 @@ namespace RemoveRemovableD2
 			ToolStripMenuItemExit.Text  ="終了";
 			ToolStripMenuItemExit.Click  +=new  EventHandler (ToolStripMenuItemExit_Click);
 
-			ToolStripItem[]  statusItems =new  ToolStripItem[]{ToolStripStatusLabel};
-			StatusStrip.Items.AddRange( statusItems);
+			StatusStrip.Items.AddRange( new  ToolStripItem[]{ToolStripStatusLabel});
 			StatusStrip.Location  =new Point( 0, 240);
 			StatusStrip.Name  ="StatusStrip";
 			StatusStrip.Size  =new Size( 284, 22);

@@ -170,8 +170,7 @@ namespace RemoveRemovableD2
 			LabelDriveList.TabIndex  =2;
 			LabelDriveList.Text  ="現在のリムーバブルメディア";
 			ComboBoxLanguage.FormattingEnabled  =true;
-			object[]  languageItems =new  object[]{"日本語","English"};
-			ComboBoxLanguage.Items.AddRange( languageItems);
+			ComboBoxLanguage.Items.AddRange( new  object[]{"日本語","English"});
 			ComboBoxLanguage.Location  =new Point( 97, 12);
 			ComboBoxLanguage.Name  ="ComboBoxLanguage";
 			ComboBoxLanguage.Size  =new Size( 157, 20);
