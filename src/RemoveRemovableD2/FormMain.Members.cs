@@ -22,7 +22,7 @@ namespace RemoveRemovableD2
 				ToolStripMenuItemExit.Text  ="Exit";
 			}
 			LoadExceptionItem();
-			RefreshRemovableMeadiaList();
+			RefreshRemovableMediaList();
 		}
 
 
@@ -52,7 +52,7 @@ namespace RemoveRemovableD2
 		/// Lists the removable drives anew in the window and in the tray's 取り外し submenu, whose
 		/// items hold the device index as text in their Tag.
 		/// </summary>
-		private unsafe void RefreshRemovableMeadiaList()
+		private unsafe void RefreshRemovableMediaList()
 		{
 			Int32 i;
 			ToolStripMenuItem item;
@@ -85,14 +85,14 @@ namespace RemoveRemovableD2
 				ejectResult=Module1.EjectDevice(DevicePointers + n, ExceptionItem );
 				if ( ejectResult==0)
 				{
-					SHowBaloonTip( n, false );
+					ShowBalloonTip( n, false );
 				}
 				else if ( ejectResult==1)
 				{
-					SHowBaloonTip( n, true );
+					ShowBalloonTip( n, true );
 				}
 			}
-			RefreshRemovableMeadiaList();
+			RefreshRemovableMediaList();
 		}
 
 
@@ -100,7 +100,7 @@ namespace RemoveRemovableD2
 		/// Tells of drive n: removable now, or with failed, not removed. The status bar shows it
 		/// too, since the balloon needs the tray icon, which is hidden while the window is up.
 		/// </summary>
-		private  void SHowBaloonTip( Int32 n, System.Boolean failed)
+		private  void ShowBalloonTip( Int32 n, System.Boolean failed)
 		{
 			String message;
 			if ( failed)

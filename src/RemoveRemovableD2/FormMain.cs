@@ -269,7 +269,7 @@ namespace RemoveRemovableD2
 
 		private  void NotifyIcon_Click( System.Object sender, System.EventArgs e)
 		{
-			RefreshRemovableMeadiaList();
+			RefreshRemovableMediaList();
         }
 
 
@@ -284,11 +284,11 @@ namespace RemoveRemovableD2
 			// Result 0 and 1 choose the two balloon variants. Any other result shows nothing.
 			if ( ejectResult==0)
 			{
-				SHowBaloonTip( n, false );
+				ShowBalloonTip( n, false );
 			}
 			else if ( ejectResult==1)
 			{
-				SHowBaloonTip( n, true );
+				ShowBalloonTip( n, true );
 			}
         }
 
@@ -304,11 +304,11 @@ namespace RemoveRemovableD2
 				ejectResult=Module1.EjectDevice(DevicePointers + i, ExceptionItem );
 				if ( ejectResult==0)
 				{
-					SHowBaloonTip( i, false );
+					ShowBalloonTip( i, false );
 				}
 				else if ( ejectResult==1)
 				{
-					SHowBaloonTip( i, true );
+					ShowBalloonTip( i, true );
 				}
 
 			}
@@ -334,7 +334,7 @@ namespace RemoveRemovableD2
 
 		private  void ButtonRefresh_Click( System.Object sender, System.EventArgs e)
 		{
-			RefreshRemovableMeadiaList();
+			RefreshRemovableMediaList();
         }
 
 
@@ -383,7 +383,7 @@ namespace RemoveRemovableD2
 			frmOption.SetDriveList( DevicePointers, RemovableMediaCount );
 			// Loaded before the dialog opens so it shows the current exception list.
 			LoadExceptionItem();
-			frmOption.LoadExccepItem( ExceptionItem );
+			frmOption.LoadExcepItem( ExceptionItem );
 			frmOption.ShowDialog();
 			frmOption.Dispose();
 			LoadExceptionItem();       // 除外アイテムを再読込
@@ -396,7 +396,7 @@ namespace RemoveRemovableD2
 			frmOption=new Option();
 			frmOption.SetDriveList( DevicePointers, RemovableMediaCount );
 			LoadExceptionItem();
-			frmOption.LoadExccepItem( ExceptionItem );
+			frmOption.LoadExcepItem( ExceptionItem );
 			// The tray icon is hidden while the modal dialog is open and restored afterwards.
 			NotifyIcon.Visible  =false;
 			frmOption.ShowDialog();

@@ -35,7 +35,7 @@ namespace RemoveRemovableD2
 		}
 
 
-		public unsafe void LoadExccepItem( std.NativeBuffer* items)
+		public unsafe void LoadExcepItem( std.NativeBuffer* items)
 		{
 			CheckedListBoxExcep.Items.AddRange( Module1.ReadNativeBufferLines( items ));
 		}
